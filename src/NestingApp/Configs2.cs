@@ -1,5 +1,4 @@
 using DeepNestLib;
-using MyPlugin;
 using System;
 using System.Drawing;
 using System.Globalization;

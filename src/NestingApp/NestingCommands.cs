@@ -5,15 +5,12 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using DeepNestLib;
-using DeepNestPort;
 using Gssoft.Gscad.ApplicationServices;
 using Gssoft.Gscad.ApplicationServices.Core;
-using Gssoft.Gscad.ColorSystem;
 using Gssoft.Gscad.DatabaseServices;
 using Gssoft.Gscad.EditorInput;
 using Gssoft.Gscad.Geometry;
 using Gssoft.Gscad.Runtime;
-using PluginSettings;
 
 using static MyPlugin;
 using static MyPlugin.Config2;
@@ -43,7 +40,7 @@ namespace NestingApp
         {
             // ShowDialog blocks until the window is closed, so the placed parts read below are the
             // final result.
-            Form1 form = new Form1();
+            Form1 form = new Form1(contextT);
             form.ShowDialog();
             var editor = Application.DocumentManager.MdiActiveDocument.Editor;
 

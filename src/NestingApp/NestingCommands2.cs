@@ -8,7 +8,6 @@ using Gssoft.Gscad.DatabaseServices;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using Utils;
-using Gssoft.Gscad.Colors;
 using Gssoft.Gscad.Geometry;
 using System.Drawing;
 using System.IO;
