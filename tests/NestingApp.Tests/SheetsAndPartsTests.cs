@@ -25,6 +25,16 @@ namespace NestingApp.Tests
         }
 
         [Fact]
+        public void GSNestingSheet_reports_an_unsupported_entity_and_adds_no_sheet()
+        {
+            var s = new Session("LINE 0,0 10,0", "GSNestingSheet", "6");
+            var output = s.Run(Ui.Click("OK"));
+
+            Assert.Contains("Unsupported entity: LINE", output);
+            Assert.Empty(s.Context.sh_items);
+        }
+
+        [Fact]
         public void GSNestingSheet1_joins_lines_and_an_arc_into_one_sheet()
         {
             var s = new Session("LINE 0,0 100,0", "LINE 0,50 0,0", "ARC 75,50 25 0 180", "LINE 100,0 100,50",
