@@ -54,21 +54,13 @@ namespace NestingApp
 
         private void StartNest()
         {
-            try
+            if (!started)
             {
-                if (!started)
-                {
-                    context.StartNest();
-                    started = true;
-                }
-                timerNest.Start();
-                buttonStart.Text = "Stop";
+                context.StartNest();
+                started = true;
             }
-            catch (Exception ex)
-            {
-                StopNest();
-                MessageBox.Show(this, ex.Message, "Nesting");
-            }
+            timerNest.Start();
+            buttonStart.Text = "Stop";
         }
 
         private void StopNest()
@@ -85,15 +77,7 @@ namespace NestingApp
 
         private void timerNest_Tick(object sender, EventArgs e)
         {
-            try
-            {
-                context.NestIterate();
-            }
-            catch (Exception ex)
-            {
-                StopNest();
-                MessageBox.Show(this, ex.Message, "Nesting");
-            }
+            context.NestIterate();
             UpdateStatus();
             panelDraw.Invalidate();
         }

@@ -72,7 +72,7 @@ namespace NestingApp
                 Increment = decimals == 0 ? 1m : 0.1m,
                 Minimum = (decimal)min,
                 Maximum = (decimal)max,
-                Value = double.IsNaN(value) ? (decimal)min : (decimal)Math.Max(min, Math.Min(max, value))
+                Value = (decimal)Math.Max(min, Math.Min(max, value))
             });
         }
 
@@ -132,15 +132,7 @@ namespace NestingApp
             MyPlugin.Config2.color = color.BackColor;
             MyPlugin.Config2.colorD = colorD.BackColor;
             MyPlugin.Config2.ilang = ilang.Text;
-            try
-            {
-                MyPlugin.Config2.SaveSettings();
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(this, ex.Message, "Settings");
-                return;
-            }
+            MyPlugin.Config2.SaveSettings();
             DialogResult = DialogResult.OK;
         }
     }

@@ -27,6 +27,7 @@ public class MyPlugin : IExtensionApplication
 
     public void Terminate()
     {
+        // The plug-in holds nothing that must be released when the CAD unloads it.
     }
 
     /// <summary>
