@@ -15,7 +15,6 @@ namespace NestingApp.Tests
         private readonly Dictionary<Form, int> showings = new Dictionary<Form, int>();
         private readonly HashSet<Tuple<Form, int>> done = new HashSet<Tuple<Form, int>>();
         private readonly Timer timer = new Timer { Interval = 50 };
-        public readonly List<Form> Seen = new List<Form>();
 
         public Ui(Func<Form, bool>[] steps)
         {
@@ -44,7 +43,6 @@ namespace NestingApp.Tests
             {
                 steps.Dequeue();
                 done.Add(showing);
-                Seen.Add(form);
             }
             timer.Start();
         }
@@ -70,11 +68,6 @@ namespace NestingApp.Tests
                 ((Button)c.First()).PerformClick();
                 return true;
             };
-        }
-
-        public static Func<Form, bool> Do(Action<Form> act)
-        {
-            return f => { act(f); return true; };
         }
     }
 }
