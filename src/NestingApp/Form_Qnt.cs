@@ -16,11 +16,11 @@ namespace NestingApp
             InitializeComponent();
             this.qnt = qnt;
             numericQnt.Value = Math.Max(numericQnt.Minimum, Math.Min(numericQnt.Maximum, qnt));
-            if (!string.IsNullOrEmpty(detail?.Name))
+            if (!string.IsNullOrEmpty(detail.Name))
             {
                 labelDetail.Text = "Part: " + detail.Name;
             }
-            else if (detail != null)
+            else
             {
                 var b = detail.BoundingBox();
                 labelDetail.Text = string.Format("Part: {0:0.##} x {1:0.##}", b.Width, b.Height);
