@@ -229,6 +229,9 @@ namespace NestingApp
             root.Add(new XElement("setting", new XAttribute("name", "mergeLines"),
                 new XAttribute("value", SvgNest.Config.mergeLines.ToString())));
 
+            root.Add(new XElement("setting", new XAttribute("name", "simplify"),
+                new XAttribute("value", SvgNest.Config.simplify.ToString())));
+
             root.Add(new XElement("setting", new XAttribute("name", "clipByHull"),
                 new XAttribute("value", SvgNest.Config.clipByHull.ToString())));
 

@@ -69,6 +69,7 @@ namespace NestingApp
             }
 
             form.Close();
+            form.Dispose();
         }
 
         public static void AddLightweightPolyline(List<Point2d> pts, double dx, double dy, double rot)
@@ -279,10 +280,11 @@ namespace NestingApp
                 {
                     if (item.IsCloned)
                     {
-                        // The as-cast gives null for a cloned object that is not an Entity.
+                        // The as-cast gives null for a cloned object that is not an Entity, which
+                        // is not moved.
                         Entity ent = tr.GetObject(item.Value, OpenMode.ForWrite) as Entity;
 
-                        ent.TransformBy(mt);
+                        ent?.TransformBy(mt);
                     }
 
                 }

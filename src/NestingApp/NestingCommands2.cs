@@ -211,8 +211,8 @@ namespace NestingApp
 
                 LocalContour circle = new LocalContour();
                 // The angle runs from 0 up to and including 360. When numapprox divides 360
-                // evenly, the last point repeats the first and closes the contour. For example,
-                // numapprox 10 gives 37 points and 36 segments.
+                // evenly, the last point repeats the first. For example, numapprox 10 gives 37
+                // points, and the zero-length wrap segment below is dropped by RemoveThreshold.
                 for (double angle = 0; angle <= 360; angle += SvgNest.Config.numapprox)
                 {
                     double x = c.Center.X + c.Radius * Math.Cos(angle * Math.PI / 180.0);
@@ -221,12 +221,12 @@ namespace NestingApp
                     circle.Points.Add(new PointF((float)x, (float)y));
                 }
 
-                // Segments join consecutive points only; there is no wrap-around segment from the
-                // last point back to the first.
-                for (int i = 1; i < circle.Points.Count; i++)
+                // Segments join consecutive points, and the last one wraps back to the first, so
+                // the contour closes even when numapprox does not divide 360.
+                for (int i = 1; i <= circle.Points.Count; i++)
                 {
                     PointF p1 = circle.Points[i - 1];
-                    PointF p22 = circle.Points[i];
+                    PointF p22 = circle.Points[i % circle.Points.Count];
 
                     elements.Add(new LineElement { Start = p1, End = p22 });
                 }
@@ -462,10 +462,10 @@ namespace NestingApp
                         circle.Points.Add(new PointF((float)x, (float)y));
                     }
 
-                    for (int i = 1; i < circle.Points.Count; i++)
+                    for (int i = 1; i <= circle.Points.Count; i++)
                     {
                         PointF p1 = circle.Points[i - 1];
-                        PointF p22 = circle.Points[i];
+                        PointF p22 = circle.Points[i % circle.Points.Count];
 
                         elems.Add(new LineElement { Start = p1, End = p22 });
                     }
@@ -607,7 +607,9 @@ namespace NestingApp
                             DBObject a1 = acTrans.GetObject(acSSObj.ObjectId, OpenMode.ForRead);
                             //вычисление данных
                             RawDetail s = new RawDetail();
-                            makeDetail(doc, acTrans, a1, ref s);
+                            // An entity that gives no valid contour is skipped.
+                            if (!makeDetail(doc, acTrans, a1, ref s))
+                                continue;
                             //создание полигона
                             NFP p2 = (NFP)s.ToNfp();
                             s.BoundingBox();
@@ -757,7 +759,8 @@ namespace NestingApp
                             DBObject a1 = acTrans.GetObject(acSSObj.ObjectId, OpenMode.ForRead);
                             RawDetail s = new RawDetail();
 
-                            makeDetail(doc, acTrans, a1, ref s);
+                            if (!makeDetail(doc, acTrans, a1, ref s))
+                                continue;
 
                             //добавдение в список
                             List<ObjectId> ent = new List<ObjectId>() { a1.ObjectId };
@@ -934,6 +937,7 @@ namespace NestingApp
 
                         if (s.Outers.Any(z => z.Points.Count < 3))
                         {
+                            Gssoft.Gscad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage(Properties.Resources.few_points);
                             err++;
                         }
                         else
@@ -947,7 +951,13 @@ namespace NestingApp
                             context.AddPart(s, ent, 1, name);
                         }
                     }
-                    catch{}
+                    catch (System.Exception ex)
+                    {
+                        // A file that cannot be read is named with the reason, and the rest go on.
+                        Gssoft.Gscad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage(
+                            "\n" + Path.GetFileName(od.FileNames[i]) + ": " + ex.Message);
+                        err++;
+                    }
                 }
             }
             catch (System.Exception ex)

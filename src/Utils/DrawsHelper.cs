@@ -84,7 +84,8 @@ namespace Utils
                                 foreach (ObjectId oid in objectIds)
                                 {
                                     DBObject obj;
-                                    obj = acTrans.GetObject(oid, OpenMode.ForWrite);
+                                    // Entities on a locked layer are opened too.
+                                    obj = acTrans.GetObject(oid, OpenMode.ForWrite, false, true);
                                     obj.Erase(true);
                                 }
 

@@ -50,17 +50,18 @@ namespace Utils
             var objectId = ObjectId.Null;
 
             var database = HostApplicationServices.WorkingDatabase;
-            // The table comes from OpenObjectForRead, and each record is then read in the
-            // transaction below.
-            LayerTable layerTable = (LayerTable)OpenObjectForRead(database.LayerTableId);
-
             var trans = database.TransactionManager.StartTransaction();
 
             try
             {
-                // Erased layers are among the ids visited here.
+                // The table and each record are read in the same transaction.
+                LayerTable layerTable = (LayerTable)trans.GetObject(database.LayerTableId, OpenMode.ForRead);
+
+                // Erased layers are among the ids visited here, and are skipped.
                 foreach (ObjectId id in layerTable)
                 {
+                    if (id.IsErased)
+                        continue;
                     LayerTableRecord result = (LayerTableRecord)trans.GetObject(id, OpenMode.ForRead);
                     if (result.Name == nameLayer)
                     {
@@ -107,7 +108,7 @@ namespace Utils
 
                     LayerTableRecord newLayer = new LayerTableRecord() { Name = layerName };
                     // This is a second check inside the transaction. If the layer already exists
-                    // here, layerID stays Null and Null is returned.
+                    // here (a name differing only in case), its id is returned.
                     if (!layerTable.Has(newLayer.Name))
                     {
                         // The layer table was opened for read, so it must be upgraded before Add.
@@ -116,6 +117,8 @@ namespace Utils
                         trans.AddNewlyCreatedDBObject(newLayer, true);
                         layerID = newLayer.ObjectId;
                     }
+                    else
+                        layerID = layerTable[newLayer.Name];
 
                     trans.Commit();
                     // Dispose comes after Commit, once the record has been handed to the database
@@ -180,6 +183,8 @@ namespace Utils
                 acLyrTbl = (LayerTable)acTrans.GetObject(db.LayerTableId, OpenMode.ForRead, true, true);
                 foreach (ObjectId layerId in acLyrTbl)
                 {
+                    if (layerId.IsErased)
+                        continue;
                     LayerTableRecord layerTableRecord = (LayerTableRecord)acTrans.GetObject(layerId, OpenMode.ForRead);
                     if (layerTableRecord.Name == layerName)
                     {

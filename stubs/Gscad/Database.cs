@@ -32,6 +32,7 @@ namespace Gssoft.Gscad.DatabaseServices
         internal ObjectId(DBObject target) => Target = target;
         public static ObjectId Null => default(ObjectId);
         public bool IsNull => Target == null;
+        public bool IsErased => Target != null && Target.IsErased;
         public RXClass ObjectClass => Target == null ? null : new RXClass(Target.DxfName);
         public bool Equals(ObjectId other) => ReferenceEquals(Target, other.Target);
         public override bool Equals(object obj) => obj is ObjectId other && Equals(other);
@@ -129,6 +130,9 @@ namespace Gssoft.Gscad.DatabaseServices
         readonly List<LayerTableRecord> records = new List<LayerTableRecord>();
         internal override string DxfName => "TABLE";
         public bool Has(string key) => records.Any(r => string.Equals(r.Name, key, StringComparison.OrdinalIgnoreCase));
+
+        public ObjectId this[string key] => records.FirstOrDefault(r => string.Equals(r.Name, key, StringComparison.OrdinalIgnoreCase))?.Id
+            ?? throw new KeyNotFoundException("eKeyNotFound: " + key);
 
         public ObjectId Add(LayerTableRecord value)
         {

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Gssoft.Gscad.DatabaseServices;
 using Xunit;
+using Application = Gssoft.Gscad.ApplicationServices.Core.Application;
 
 namespace NestingApp.Tests
 {
@@ -81,6 +82,50 @@ namespace NestingApp.Tests
                 AfterNest("buttonEraseDrawn"), expect(0, Ui.Click("buttonApply")),
                 Ui.Click("buttonClearLayer"), Ui.Click("No"), expect(4, Ui.Click("buttonClearLayer")), Ui.Click("Yes"),
                 expect(0, Ui.Click("buttonClose")));
+        }
+
+        // A sheet and a part for a drawing whose handle 6 is taken by a layer added first.
+        private static readonly string[] OnePart =
+        {
+            "PLINE C 5000,0 6000,0 6000,500 5000,500", "PLINE C 0,0 200,0 200,100 0,100", "GSNestingSheet", "7", "GSNestingAdd", "8"
+        };
+
+        private static ObjectId AddLayer(string name, bool erased)
+        {
+            var db = Application.DocumentManager.MdiActiveDocument.Database;
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                var record = new LayerTableRecord { Name = name };
+                ((LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForWrite)).Add(record);
+                tr.AddNewlyCreatedDBObject(record, true);
+                record.Erase(erased);
+                tr.Commit();
+                return record.ObjectId;
+            }
+        }
+
+        [Fact]
+        public void Apply_draws_on_the_layer_that_exists_under_the_name_in_another_case()
+        {
+            var s = new Session(OnePart.Concat(new[] { "GSNesting" }).ToArray());
+            var layer = AddLayer(Layer.ToUpperInvariant(), false);
+            s.Run(AfterNest("buttonApply"));
+
+            Assert.Equal(layer, Session.Drawn("LWPOLYLINE").Last().LayerId);
+        }
+
+        [Fact]
+        public void An_erased_layer_record_stops_neither_drawing_nor_clearing_the_layer()
+        {
+            var s = new Session(OnePart.Concat(new[] { "GSNesting", "GSNesting" }).ToArray());
+            AddLayer("Purged", true);
+            s.Run(AfterNest("buttonApply"), f =>
+            {
+                Assert.Single(Session.Drawn("LWPOLYLINE", Layer));
+                return Ui.Click("buttonClearLayer")(f);
+            }, Ui.Click("Yes"), Ui.Click("buttonClose"));
+
+            Assert.Empty(Session.Drawn("LWPOLYLINE", Layer));
         }
 
         [Fact]

@@ -37,13 +37,16 @@ namespace NestingApp.Tests
         {
             MyPlugin.Config2.gsnesting_layer = "Saved_Layer";
             SvgNest.Config.rotations = 6;
+            SvgNest.Config.simplify = true;
             new Session("XXX").Run();
             MyPlugin.Config2.gsnesting_layer = "Other";
             SvgNest.Config.rotations = 1;
+            SvgNest.Config.simplify = false;
 
             new Configs2().LoadSettings();
             Assert.Equal("Saved_Layer", MyPlugin.Config2.gsnesting_layer);
             Assert.Equal(6, SvgNest.Config.rotations);
+            Assert.True(SvgNest.Config.simplify);
         }
 
         [Fact]

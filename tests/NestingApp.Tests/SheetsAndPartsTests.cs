@@ -25,13 +25,23 @@ namespace NestingApp.Tests
         }
 
         [Fact]
-        public void GSNestingSheet_reports_an_unsupported_entity_and_adds_no_sheet()
+        public void GSNestingSheet_skips_an_unsupported_or_degenerate_entity_and_keeps_the_others()
         {
-            var s = new Session("LINE 0,0 10,0", "GSNestingSheet", "6");
-            var output = s.Run(Ui.Click("OK"));
+            var s = new Session("PLINE C 0,0 300,0 300,100 0,100", "PLINE C 0,0 100,0", "LINE 0,0 10,0",
+                "GSNestingSheet", "6 7 8", "GSNestingProject");
+            int boxes = 0;
+            var output = s.Run(f =>
+            {
+                if (f is Form_Project)
+                    return Ui.Click("buttonClose")(f);
+                boxes++;
+                f.Close();
+                return false;
+            });
 
             Assert.Contains("Unsupported entity: LINE", output);
-            Assert.Empty(s.Context.sh_items);
+            Assert.Equal(0, boxes);
+            Assert.Equal(300, s.Context.sh_items.Single().item.Width);
         }
 
         [Fact]
@@ -62,10 +72,10 @@ namespace NestingApp.Tests
         }
 
         [Fact]
-        public void GSNestingAdd_makes_a_part_of_each_entity_with_curves_flattened()
+        public void GSNestingAdd_makes_a_part_of_each_closed_entity_with_curves_flattened()
         {
             var s = new Session("PLINE C 0,0 100,0,1 100,100 0,100", "ELLIPSE 500,0 100,0 0.5", "SPLINE C 0,500 100,500 100,600 0,600",
-                "LINE 0,0 10,10", "AA", "6 7 8 9");
+                "LINE 0,0 10,10", "PLINE C 0,0 100,0", "AA", "6 7 8 9 A");
             var output = s.Run();
 
             Assert.Contains("Unsupported entity: LINE", output);
