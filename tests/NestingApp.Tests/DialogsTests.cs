@@ -67,7 +67,7 @@ namespace NestingApp.Tests
             var s = new Session("CIRCLE 0,0 10", "GSNestingProject", "", "GSNestingAdd", "6");
             s.Run(Ui.Click("buttonAddParts"), f =>
             {
-                Assert.Equal(0, Ui.Find<ListBox>(f, "listParts").Items.Count);
+                Assert.Empty(Ui.Find<ListBox>(f, "listParts").Items);
                 return Ui.Click("buttonClose")(f);
             });
 
