@@ -16,8 +16,8 @@ namespace NestingApp
         {
             InitializeComponent();
             this.context = context;
-            add(0);
-            addD(0);
+            addSheets(0);
+            addParts(0);
         }
 
         protected override void OnVisibleChanged(EventArgs e)
@@ -27,7 +27,7 @@ namespace NestingApp
                 ReturnValue1 = 0;
         }
 
-        public void add(int from)
+        public void addSheets(int from)
         {
             for (int i = Math.Max(from, listSheets.Items.Count); i < context.sh_items.Count; i++)
             {
@@ -37,7 +37,7 @@ namespace NestingApp
             }
         }
 
-        public void addD(int from)
+        public void addParts(int from)
         {
             for (int i = Math.Max(from, listParts.Items.Count); i < context.part_items.Count; i++)
             {

@@ -312,12 +312,12 @@ namespace NestingApp
         }
 
         //Функция формирует общий список линий из всех выбранных элементов САПР-системы
-        private bool makeElement1(Document doc, Transaction acTrans, SelectionSet acSSet,
+        private bool makeElements(Document doc, Transaction acTrans, SelectionSet acSSet,
             ref List<ObjectId> oids, ref List<LineElement> elems)
         {
             var err = 0; int err3 = 0;
 
-            // makeElement1 gathers segments from every selected entity into one shared list. Each
+            // makeElements gathers segments from every selected entity into one shared list. Each
             // entity that contributes segments has its id recorded in oids; unsupported types only
             // produce a message.
             foreach (SelectedObject acSSObj in acSSet)
@@ -581,7 +581,7 @@ namespace NestingApp
 
         [CommandMethod("GSNestingGroup", "GSNestingSheet", CommandFlags.Modal)]
         [Obfuscation(Exclude = false, Feature = "rename")]
-        public void Add222()
+        public void AddSheets()
         {
             try
             {
@@ -652,7 +652,7 @@ namespace NestingApp
         //добавить лист раскроя, строя один полигон из всех выбранных элементов
         [CommandMethod("GSNestingGroup", "GSNestingSheet1", CommandFlags.Modal)]
         [Obfuscation(Exclude = false, Feature = "rename")]
-        public void Add222_2()
+        public void AddSheet()
         {
             try
             {
@@ -684,7 +684,7 @@ namespace NestingApp
 
                             // All selected entities go into one segment pool, so that pieces such
                             // as lines and arcs can be joined into one outline.
-                            makeElement1(doc, acTrans, acSSet, ref oids, ref elements);
+                            makeElements(doc, acTrans, acSSet, ref oids, ref elements);
 
                             acTrans.Commit();
                         }
@@ -739,7 +739,7 @@ namespace NestingApp
         [CommandMethod("NestingGroup", "GSNestingAdd", CommandFlags.Modal)]
         [CommandMethod("NestingGroup", "AA", CommandFlags.Modal)]
         [Obfuscation(Exclude = false, Feature = "rename")]
-        public void Add1()
+        public void AddParts()
         {
             try
             {
@@ -780,7 +780,7 @@ namespace NestingApp
         //добавление элемента(из Prj-Form) 
         [CommandMethod("NestingGroup", "GSNestingAdd1", CommandFlags.Modal)]
         [Obfuscation(Exclude = false, Feature = "rename")]
-        public void Add1one()
+        public void AddPart()
         {
             try
             {
@@ -799,9 +799,9 @@ namespace NestingApp
                     {
                         SelectionSet acSSet = acSSPrompt.Value;
 
-                        // The whole selection is merged into a single part, unlike Add1, which
+                        // The whole selection is merged into a single part, unlike AddParts, which
                         // makes one part per entity.
-                        makeElement1(doc, acTrans, acSSet, ref oids, ref elements);
+                        makeElements(doc, acTrans, acSSet, ref oids, ref elements);
 
                         acTrans.Commit();
                     }
@@ -841,7 +841,7 @@ namespace NestingApp
         /// </summary>
         [CommandMethod("NestingGroup", "GSNestingAdd1N", CommandFlags.Modal)]
         [Obfuscation(Exclude = false, Feature = "rename")]
-        public void Add1oneN()
+        public void AddPartWithQuantity()
         {
             try
             {
@@ -859,7 +859,7 @@ namespace NestingApp
                     {
                         SelectionSet acSSet = acSSPrompt.Value;
 
-                        makeElement1(doc, acTrans, acSSet, ref oids, ref elements);
+                        makeElements(doc, acTrans, acSSet, ref oids, ref elements);
 
                         acTrans.Commit();
                     }
@@ -908,7 +908,7 @@ namespace NestingApp
         /// </summary>
         [CommandMethod("NestingGroup", "GSNestingAddDxf", CommandFlags.Modal)]
         [Obfuscation(Exclude = false, Feature = "rename")]
-        public void Add1Dxf()
+        public void AddPartsFromFiles()
         {
             try
             {
@@ -971,7 +971,7 @@ namespace NestingApp
         [CommandMethod("GSNestingGroup", "GSNesting", CommandFlags.Modal)]
         [CommandMethod("GSNestingGroup", "RR", CommandFlags.Modal)]
         [Obfuscation(Exclude = false, Feature = "rename")]
-        public void Run1()
+        public void RunNesting()
         {
             var doc = Gssoft.Gscad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             //проверка объектов
@@ -1149,7 +1149,7 @@ namespace NestingApp
         //метод отображения результата раскроя
         [CommandMethod("GSNestingGroup", "GSNestingResult", CommandFlags.Modal)]
         [Obfuscation(Exclude = false, Feature = "rename")]
-        public void Run1res()
+        public void ShowResult()
         {
             var doc = Gssoft.Gscad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             //проверка объектов
@@ -1306,31 +1306,31 @@ namespace NestingApp
                     // The count is taken before adding, so the form can tell which entries are
                     // new.
                     var c = context.sh_items.Count;
-                    Add222_2();
-                    frm.add(c);
+                    AddSheet();
+                    frm.addSheets(c);
                     continue;
                 }
                 if (frm.ReturnValue1 == 2)
                 {
-                    // The part count is taken before the call, so addD receives the index from
+                    // The part count is taken before the call, so addParts receives the index from
                     // which new parts start.
                     var c = context.part_items.Count;
-                    Add1();
-                    frm.addD(c);
+                    AddParts();
+                    frm.addParts(c);
                     continue;
                 }
                 if (frm.ReturnValue1 == 3)
                 {
                     var c = context.part_items.Count;
-                    Add1one();
-                    frm.addD(c);
+                    AddPart();
+                    frm.addParts(c);
                     continue;
                 }
                 if (frm.ReturnValue1 == 4)
                 {
                     var c = context.part_items.Count;
-                    Add1Dxf();
-                    frm.addD(c);
+                    AddPartsFromFiles();
+                    frm.addParts(c);
                     continue;
                 }
                 break;
