@@ -18,7 +18,7 @@ public class MyPlugin : IExtensionApplication
     /// <summary>
     /// The user's settings folder, where GSNESTINGMENU copies the menu files.
     /// </summary>
-    public static string ppp = new Configs2().SettingsFolder;
+    public static string SettingsFolder = new Configs2().SettingsFolder;
 
     public void Initialize()
     {

@@ -22,12 +22,12 @@ namespace NestingApp
     public class NestingCommands
     {
         /// <summary>
-        /// Parts and sheets are held by the shared context, so AddRec1 and Add2 build up that one
-        /// state.
+        /// Parts and sheets are held by the shared context, so AddRandomRectangles and
+        /// AddRectangleSheet build up that one state.
         /// </summary>
-        private List<NFP> polygons => contextT.Polygons;
+        private List<NFP> polygons => context.Polygons;
 
-        public NestingContext contextT = new NestingContext2();
+        public NestingContext context = new NestingContext2();
 
         public NestingCommands()
         {
@@ -40,7 +40,7 @@ namespace NestingApp
         {
             // ShowDialog blocks until the window is closed, so the placed parts read below are the
             // final result.
-            Form1 form = new Form1(contextT);
+            Form1 form = new Form1(context);
             form.ShowDialog();
             var editor = Application.DocumentManager.MdiActiveDocument.Editor;
 
@@ -50,22 +50,20 @@ namespace NestingApp
                                 form.context.Polygons.Count);
 
 
-            foreach (var ver in form.context.Polygons)
+            foreach (var polygon in form.context.Polygons)
             {
-                var pts = ver.Points;
+                var points = new List<Point2d>();
 
-                var poi = new List<Point2d>();
-
-                foreach (var svgPoint in pts)
+                foreach (var svgPoint in polygon.Points)
                 {
-                    poi.Add(new Point2d(svgPoint.x, svgPoint.y));
+                    points.Add(new Point2d(svgPoint.x, svgPoint.y));
                 }
 
 
                 // The placement angle is in degrees and is converted to radians here. For example,
                 // a rotation of 90 gives PI/2.
-                AddLightweightPolyline(poi, ver.x, ver.y,
-                    Math.PI * (ver.rotation / 180));
+                AddLightweightPolyline(points, polygon.x, polygon.y,
+                    Math.PI * (polygon.rotation / 180));
             }
 
             form.Close();
@@ -132,21 +130,18 @@ namespace NestingApp
 
         [CommandMethod("Test", "AA2", CommandFlags.Modal)]
         [System.Reflection.Obfuscation(Exclude = false, Feature = "rename")]
-        public void Add2()
+        public void AddRectangleSheet()
         {
             var sheets = new List<Sheet>();
             // A single source id is given to every sheet added in this call.
-            var sourceOor = contextT.GetNextSheetSource();
+            var source = context.GetNextSheetSource();
 
             // The stock sheet is 3000 by 1200 units.
-            var a1 = 3000.0;
-            var b1 = 1200.0;
-
             var rect = new RectangleSheet
             {
                 Name = "rectSheet111",
-                Height = b1,
-                Width = a1
+                Height = 1200.0,
+                Width = 3000.0
             };
             // Rebuild runs after Width and Height are set, so it works from the final size.
             rect.Rebuild();
@@ -155,16 +150,16 @@ namespace NestingApp
 
             foreach (var sheet in sheets)
             {
-                sheet.source = sourceOor;
-                contextT.Sheets.Add(sheet);
+                sheet.source = source;
+                context.Sheets.Add(sheet);
             }
 
             // The sheets are reordered after they are added, so a new sheet does not stay in
             // arrival order.
-            contextT.ReorderSheets();
+            context.ReorderSheets();
         }
 
-        private void AddRec1()
+        private void AddRandomRectangles()
         {
             int num = 7;
             Random rnd = new Random();
@@ -182,15 +177,15 @@ namespace NestingApp
                 // Each new part gets a source id one above the current maximum, or 0 when the list
                 // is empty, so the ids stay distinct. Max would throw on an empty list, which is
                 // why Any is checked first.
-                var sourceOor = 0;
+                var source = 0;
                 if (polygons.Any())
                 {
-                    sourceOor = polygons.Max(z => z.source.Value) + 1;
+                    source = polygons.Max(z => z.source.Value) + 1;
                 }
                 polygons.Add(nfp);
-                nfp.source = sourceOor;
+                nfp.source = source;
                 nfp.x = x;
-                nfp.y = +y;
+                nfp.y = y;
 
                 nfp.Points = new SvgPoint[0];
 
@@ -204,9 +199,9 @@ namespace NestingApp
 
         [CommandMethod("Test", "AArect", CommandFlags.Modal)]
         [System.Reflection.Obfuscation(Exclude = false, Feature = "rename")]
-        public void AddR()
+        public void AddRectangles()
         {
-            AddRec1();
+            AddRandomRectangles();
         }
 
 
@@ -214,9 +209,6 @@ namespace NestingApp
         [CommandMethod("AddL")]
         public static void AddL()
         {
-            Document acDoc = Application.DocumentManager.MdiActiveDocument;
-            Database acCurDb = acDoc.Database;
-
             AddLightweightPolyline(new List<Point2d>()
             {
                 new Point2d(4, 2),
@@ -334,8 +326,6 @@ namespace NestingApp
 
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
-                BlockTable bt = tr.GetObject(db.BlockTableId,
-                            OpenMode.ForRead) as BlockTable;
                 var space = tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite) as BlockTableRecord;
 
                 var idList = new ObjectIdCollection(selectionRes.Value.GetObjectIds());
@@ -371,11 +361,11 @@ namespace NestingApp
 
             // The menu files are copied from the module folder only when they are missing, so any
             // copy already in place is kept.
-            if (!Directory.Exists(ppp))
-                Directory.CreateDirectory(ppp);
+            if (!Directory.Exists(SettingsFolder))
+                Directory.CreateDirectory(SettingsFolder);
 
-            var p = Path.Combine(ppp, fileName);
-            var p2 = Path.Combine(ppp, fileName2);
+            var p = Path.Combine(SettingsFolder, fileName);
+            var p2 = Path.Combine(SettingsFolder, fileName2);
 
             if (!File.Exists(p))
             {
@@ -396,7 +386,7 @@ namespace NestingApp
 
             // Command echo is turned off while the queued commands run. The saved value is put
             // back by the setvar at the end of the same queued string.
-            Application.SetSystemVariable("CMDECHO", (int) 0);
+            Application.SetSystemVariable("CMDECHO", 0);
 
             var doc = Application.DocumentManager
                 .MdiActiveDocument; // Gets the current document object
@@ -408,7 +398,7 @@ namespace NestingApp
             // default file.
             var pa = ilang != "pl-PL" ? fileName : fileName2;
 
-            pa = Path.Combine(ppp, pa);
+            pa = Path.Combine(SettingsFolder, pa);
 
             // Backslashes in the path are doubled so the LISP string literal keeps them.
             doc.SendStringToExecute("(command \"_.MENULOAD\" \""

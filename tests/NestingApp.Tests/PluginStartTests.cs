@@ -52,9 +52,9 @@ namespace NestingApp.Tests
         [Fact]
         public void GSNESTINGMENU_copies_missing_menus_and_loads_the_one_of_the_language()
         {
-            Directory.CreateDirectory(MyPlugin.ppp);
-            var en = Path.Combine(MyPlugin.ppp, "gstarGSNesting.cuix");
-            var pol = Path.Combine(MyPlugin.ppp, "gstarGSNesting pol.cuix");
+            Directory.CreateDirectory(MyPlugin.SettingsFolder);
+            var en = Path.Combine(MyPlugin.SettingsFolder, "gstarGSNesting.cuix");
+            var pol = Path.Combine(MyPlugin.SettingsFolder, "gstarGSNesting pol.cuix");
             File.WriteAllText(en, "the user's own");
             File.Delete(pol);
 
