@@ -34,7 +34,7 @@ namespace NestingApp
         /// <summary>
         /// This is π/180, used to turn the numapprox step in degrees into radians.
         /// </summary>
-        public static double DegreesToRadians = 0.017453292519943295;
+        public static double DegreesToRadians = Math.PI / 180;
         /// <summary>
         /// This is the tolerance passed to the arc length calculation.
         /// </summary>
@@ -50,21 +50,18 @@ namespace NestingApp
         private int lastQnt = 1;
 
         //Функция создает контур листа(детали) из элемента САПР-системы
-        private Boolean makeDetail( Document doc, Transaction acTrans, DBObject a1, ref RawDetail s)
+        private Boolean makeDetail( Document doc, Transaction acTrans, DBObject entity, ref RawDetail s)
         {
-            var err = 0; var err2 = 0; int err3 = 0;
-
             List<LineElement> elements = new List<LineElement>();
             // The entity type is chosen by its DXF class name. Each branch flattens the entity
             // into straight LineElement segments.
-            if (a1.Id.ObjectClass.DxfName == "LWPOLYLINE") //для 2D полилинии
+            if (entity.Id.ObjectClass.DxfName == "LWPOLYLINE") //для 2D полилинии
             {
                 LocalContour poly = new LocalContour();
 
-                Polyline p2 = (Polyline)a1;//AcPolyline
+                Polyline p2 = (Polyline)entity;//AcPolyline
                 if (p2 == null)
                 {
-                    err3++;
                     return false;
                 }
 
@@ -109,7 +106,6 @@ namespace NestingApp
                     // is rejected.
                     if (poly.Points.Count < 3) //если полилиния состоит из двух точек, то она не учитывается
                     {
-                        err3++;
                         return false;
                     }
                 }
@@ -119,7 +115,6 @@ namespace NestingApp
                     // here, but are rejected later by the 3-point check on the assembled contour.
                     if (vtcs < 2) //если полилиния состоит из одной точки, то она не учитывается
                     {
-                        err3++;
                         return false;
                     }
                     for (int vtx = 0; vtx < vtcs; vtx++)//формирование массива с кооржинатами
@@ -138,12 +133,11 @@ namespace NestingApp
                     elements.Add(new LineElement { Start = p1, End = p2p });
                 }
             }
-            else if (a1.Id.ObjectClass.DxfName == "POLYLINE") //для 2D полилинии (3 вариант)
+            else if (entity.Id.ObjectClass.DxfName == "POLYLINE") //для 2D полилинии (3 вариант)
             {
-                Polyline2d z = (Polyline2d)a1;
+                Polyline2d z = (Polyline2d)entity;
                 if (z == null)
                 {
-                    err3++;
                     return false;
                 }
 
@@ -161,7 +155,6 @@ namespace NestingApp
                     // A simple 2D polyline needs at least 3 vertices to enclose an area.
                     if (poly.Len < 3) //если полилиния состоит из двух точек, то она не учитывается
                     {
-                        err3++;
                         return false;
                     }
                     //формирование списка линий полигона
@@ -177,19 +170,18 @@ namespace NestingApp
                 {
                     // Fitted or splined 2D polylines are sampled along the curve parameter instead
                     // of reading vertices, so the sampled shape follows the smoothed curve.
-                    Curve crvr = (Curve)z;
                     // The segment count is the curve length divided by approxlen, capped at
                     // approxmaxseg. For example, length 100 with approxlen 5 gives 20 segments,
                     // unless the cap is smaller.
                     var approxSegNum = (int)Math.Min(Math.Round(z.Length / SvgNest.Config.approxlen), SvgNest.Config.approxmaxseg);
                     var stepParam = (z.EndParam - z.StartParam) / approxSegNum;
-                    var startPt = new PointF((float)crvr.StartPoint.X, (float)crvr.StartPoint.Y);
+                    var startPt = new PointF((float)z.StartPoint.X, (float)z.StartPoint.Y);
                     // The loop starts at StartParam, so the first segment runs from the start
                     // point to itself. That zero-length segment is dropped by the RemoveThreshold
                     // filter further down.
-                    for (double param = crvr.StartParam; param < crvr.EndParam; param += stepParam)
+                    for (double param = z.StartParam; param < z.EndParam; param += stepParam)
                     {
-                        var endPt = crvr.GetPointAtParameter(param);
+                        var endPt = z.GetPointAtParameter(param);
                         var pt = new PointF((float)endPt.X, (float)endPt.Y);
                         elements.Add(new LineElement { Start = startPt, End = pt });
                         startPt = pt;
@@ -197,15 +189,14 @@ namespace NestingApp
                     // A closing segment to EndPoint is added because accumulated parameter steps
                     // can stop short of EndParam. Without it, the curve would end one step early.
                     elements.Add(new LineElement { Start = startPt,
-                        End = new PointF((float)crvr.EndPoint.X, (float)crvr.EndPoint.Y) });
+                        End = new PointF((float)z.EndPoint.X, (float)z.EndPoint.Y) });
                 }
             }
-            else if (a1.Id.ObjectClass.DxfName == "CIRCLE")//круг
+            else if (entity.Id.ObjectClass.DxfName == "CIRCLE")//круг
             {
-                Circle c = (Circle)a1;
+                Circle c = (Circle)entity;
                 if (c == null)
                 {
-                    err3++;
                     return false;
                 }
 
@@ -226,17 +217,16 @@ namespace NestingApp
                 for (int i = 1; i <= circle.Points.Count; i++)
                 {
                     PointF p1 = circle.Points[i - 1];
-                    PointF p22 = circle.Points[i % circle.Points.Count];
+                    PointF p2 = circle.Points[i % circle.Points.Count];
 
-                    elements.Add(new LineElement { Start = p1, End = p22 });
+                    elements.Add(new LineElement { Start = p1, End = p2 });
                 }
             }
-            else if (a1.Id.ObjectClass.DxfName == "ELLIPSE")//эллипсы
+            else if (entity.Id.ObjectClass.DxfName == "ELLIPSE")//эллипсы
             {
-                Ellipse e = (Ellipse)a1;
+                Ellipse e = (Ellipse)entity;
                 if (e == null)
                 {
-                    err3++;
                     return false;
                 }
 
@@ -259,15 +249,13 @@ namespace NestingApp
                 elements.Add(new LineElement { Start = startPt,
                     End = new PointF((float)e.EndPoint.X, (float)e.EndPoint.Y) });
             }
-            else if (a1.Id.ObjectClass.DxfName == "SPLINE")//сплайны
+            else if (entity.Id.ObjectClass.DxfName == "SPLINE")//сплайны
             {
-                Spline sp = (Spline)a1;
+                Spline sp = (Spline)entity;
                 if (sp == null)
                 {
-                    err3++;
                     return false;
                 }
-                var poly = new LocalContour();
                 Curve crv = sp;
                 double startDist = crv.GetDistanceAtParameter(crv.StartParam);
                 // The segment count is based on the curve's length between its end parameters, not
@@ -291,8 +279,7 @@ namespace NestingApp
             else
             {
                 Editor ed = doc.Editor;
-                ed.WriteMessage(Properties.Resources.unsup_ent, a1.Id.ObjectClass.DxfName);
-                err++;
+                ed.WriteMessage(Properties.Resources.unsup_ent, entity.Id.ObjectClass.DxfName);
                 return false;
             }
             //удаление линий, длина которых меньше заданной настройками
@@ -305,7 +292,6 @@ namespace NestingApp
             // contours have already been added to s.Outers by this point.
             if (s.Outers.Any(z => z.Points.Count < 3))
             {
-                err2++;
                 return false;
             }
             return true;
@@ -315,22 +301,19 @@ namespace NestingApp
         private bool makeElements(Document doc, Transaction acTrans, SelectionSet acSSet,
             ref List<ObjectId> oids, ref List<LineElement> elems)
         {
-            var err = 0; int err3 = 0;
-
             // makeElements gathers segments from every selected entity into one shared list. Each
             // entity that contributes segments has its id recorded in oids; unsupported types only
             // produce a message.
             foreach (SelectedObject acSSObj in acSSet)
             {
-                DBObject a1 = acTrans.GetObject(acSSObj.ObjectId, OpenMode.ForRead);
-                if (a1.Id.ObjectClass.DxfName == "LWPOLYLINE") //для 2D полилинии
+                DBObject entity = acTrans.GetObject(acSSObj.ObjectId, OpenMode.ForRead);
+                if (entity.Id.ObjectClass.DxfName == "LWPOLYLINE") //для 2D полилинии
                 {
                     LocalContour poly = new LocalContour();
 
-                    Polyline p2 = (Polyline)a1;
+                    Polyline p2 = (Polyline)entity;
                     if (p2 == null)
                     {
-                        err3++;
                         continue;
                     }
 
@@ -367,7 +350,6 @@ namespace NestingApp
                         }
                         if (poly.Points.Count < 3) //если полилиния состоит из двух точек, то она не учитывается
                         {
-                            err3++;
                             continue;
                         }
                     }
@@ -375,7 +357,6 @@ namespace NestingApp
                     {
                         if (vtcs < 2) //если полилиния состоит из одной точки, то она не учитывается
                         {
-                            err3++;
                             continue;
                         }
                         for (int vtx = 0; vtx < vtcs; vtx++)
@@ -393,14 +374,13 @@ namespace NestingApp
                     }
                     // The id is recorded only after this entity's segments have been added, so
                     // oids lists just the entities that contributed.
-                    oids.Add(a1.ObjectId);
+                    oids.Add(entity.ObjectId);
                 }
-                else if (a1.Id.ObjectClass.DxfName == "POLYLINE") //для 2D полилинии (3 вариант)
+                else if (entity.Id.ObjectClass.DxfName == "POLYLINE") //для 2D полилинии (3 вариант)
                 {
-                    Polyline2d z = (Polyline2d)a1;
+                    Polyline2d z = (Polyline2d)entity;
                     if (z == null)
                     {
-                        err3++;
                         continue;
                     }
 
@@ -415,7 +395,6 @@ namespace NestingApp
                         }
                         if (poly.Len < 3)
                         {
-                            err3++;
                             continue;
                         }
                         for (int i = 0; i < poly.Points.Count; i++)
@@ -428,28 +407,26 @@ namespace NestingApp
                     }
                     else
                     {
-                        Curve crvr = z;
                         var approxSegNum = Math.Min((int)Math.Round(z.Length / SvgNest.Config.approxlen), SvgNest.Config.approxmaxseg);
                         var stepParam = (z.EndParam - z.StartParam) / approxSegNum;
-                        var startPt = new PointF((float)crvr.StartPoint.X, (float)crvr.StartPoint.Y);
-                        for (double param = crvr.StartParam; param < crvr.EndParam; param += stepParam)
+                        var startPt = new PointF((float)z.StartPoint.X, (float)z.StartPoint.Y);
+                        for (double param = z.StartParam; param < z.EndParam; param += stepParam)
                         {
-                            var endPt = crvr.GetPointAtParameter(param);
+                            var endPt = z.GetPointAtParameter(param);
                             var pt = new PointF((float)endPt.X, (float)endPt.Y);
                             elems.Add(new LineElement { Start = startPt, End = pt });
                             startPt = pt;
                         }
                         elems.Add(new LineElement { Start = startPt,
-                            End = new PointF((float)crvr.EndPoint.X, (float)crvr.EndPoint.Y) });
+                            End = new PointF((float)z.EndPoint.X, (float)z.EndPoint.Y) });
                     }
-                    oids.Add(a1.ObjectId);
+                    oids.Add(entity.ObjectId);
                 }
-                else if (a1.Id.ObjectClass.DxfName == "CIRCLE")//круг
+                else if (entity.Id.ObjectClass.DxfName == "CIRCLE")//круг
                 {
-                    Circle c = (Circle)a1;
+                    Circle c = (Circle)entity;
                     if (c == null)
                     {
-                        err3++;
                         continue;
                     }
 
@@ -465,30 +442,29 @@ namespace NestingApp
                     for (int i = 1; i <= circle.Points.Count; i++)
                     {
                         PointF p1 = circle.Points[i - 1];
-                        PointF p22 = circle.Points[i % circle.Points.Count];
+                        PointF p2 = circle.Points[i % circle.Points.Count];
 
-                        elems.Add(new LineElement { Start = p1, End = p22 });
+                        elems.Add(new LineElement { Start = p1, End = p2 });
                     }
-                    oids.Add(a1.ObjectId);
+                    oids.Add(entity.ObjectId);
                 }
-                else if (a1.Id.ObjectClass.DxfName == "LINE")//отрезок
+                else if (entity.Id.ObjectClass.DxfName == "LINE")//отрезок
                 {
                     // A LINE adds a single open segment; closing the outline relies on joining it
                     // with the other selected entities.
-                    Line ln = (Line)a1;
+                    Line ln = (Line)entity;
                     elems.Add(new LineElement
                     {
                         Start = new PointF((float)ln.StartPoint.X, (float)ln.StartPoint.Y),
                         End = new PointF((float)ln.EndPoint.X, (float)ln.EndPoint.Y)
                     });
-                    oids.Add(a1.ObjectId);
+                    oids.Add(entity.ObjectId);
                 }
-                else if (a1.Id.ObjectClass.DxfName == "ARC")//дуга
+                else if (entity.Id.ObjectClass.DxfName == "ARC")//дуга
                 {
-                    Arc arc = (Arc)a1;
+                    Arc arc = (Arc)entity;
                     if (arc == null)
                     {
-                        err3++;
                         continue;
                     }
 
@@ -509,14 +485,13 @@ namespace NestingApp
                     }
                     elems.Add(new LineElement { Start = startPt,
                         End = new PointF((float)arc.EndPoint.X, (float)arc.EndPoint.Y) });
-                    oids.Add(a1.ObjectId);
+                    oids.Add(entity.ObjectId);
                 }
-                else if (a1.Id.ObjectClass.DxfName == "ELLIPSE")//эллипсы
+                else if (entity.Id.ObjectClass.DxfName == "ELLIPSE")//эллипсы
                 {
-                    Ellipse e = (Ellipse)a1;
+                    Ellipse e = (Ellipse)entity;
                     if (e == null)
                     {
-                        err3++;
                         continue;
                     }
 
@@ -535,19 +510,17 @@ namespace NestingApp
                     }
                     elems.Add(new LineElement { Start = startPt,
                         End = new PointF((float)e.EndPoint.X, (float)e.EndPoint.Y) });
-                    oids.Add(a1.ObjectId);
+                    oids.Add(entity.ObjectId);
                 }
-                else if (a1.Id.ObjectClass.DxfName == "SPLINE")//сплайны
+                else if (entity.Id.ObjectClass.DxfName == "SPLINE")//сплайны
                 {
                     // A failed Spline cast returns false here, which ends the walk over the rest
                     // of the selection.
-                    Spline sp = (Spline)a1;
+                    Spline sp = (Spline)entity;
                     if (sp == null)
                     {
-                        err3++;
                         return false;
                     }
-                    var poly = new LocalContour();
                     Curve crv = sp;
                     double startDist = crv.GetDistanceAtParameter(crv.StartParam);
                     // As with polylines, the count is length divided by approxlen, capped at
@@ -566,13 +539,12 @@ namespace NestingApp
                     }
                     elems.Add(new LineElement { Start = startPt,
                         End = new PointF((float)crv.EndPoint.X, (float)crv.EndPoint.Y) });
-                    oids.Add(a1.ObjectId);
+                    oids.Add(entity.ObjectId);
                 }
                 else
                 {
                     Editor ed = doc.Editor;
-                    ed.WriteMessage(Properties.Resources.unsup_ent, a1.Id.ObjectClass.DxfName);
-                    err++;
+                    ed.WriteMessage(Properties.Resources.unsup_ent, entity.Id.ObjectClass.DxfName);
                 }
             }
             // The caller decides success from the assembled contours, not from this return value.
@@ -604,14 +576,14 @@ namespace NestingApp
                         }
                         foreach (SelectedObject acSSObj in acSSet)
                         {
-                            DBObject a1 = acTrans.GetObject(acSSObj.ObjectId, OpenMode.ForRead);
+                            DBObject entity = acTrans.GetObject(acSSObj.ObjectId, OpenMode.ForRead);
                             //вычисление данных
                             RawDetail s = new RawDetail();
                             // An entity that gives no valid contour is skipped.
-                            if (!makeDetail(doc, acTrans, a1, ref s))
+                            if (!makeDetail(doc, acTrans, entity, ref s))
                                 continue;
                             //создание полигона
-                            NFP p2 = (NFP)s.ToNfp();
+                            NFP p2 = s.ToNfp();
                             s.BoundingBox();
                             //добавдение в список отображения
                             Sheet sh = new Sheet();
@@ -621,7 +593,7 @@ namespace NestingApp
                             // just assigned, so they must be set after Points.
                             sh.Width = sh.WidthCalculated;
                             sh.Height = sh.HeightCalculated;
-                            List<ObjectId> ent = new List<ObjectId>() { a1.ObjectId };
+                            List<ObjectId> ent = new List<ObjectId>() { entity.ObjectId };
                             context.AddSheet(sh, ent);
                         }
                         acTrans.Commit();
@@ -660,7 +632,6 @@ namespace NestingApp
                 doc.Editor.WriteMessage(Properties.Resources.add_sheet);
 
                 //запрос пользователем
-                var err = 0;
                 PromptSelectionResult acSSPrompt = Gssoft.Gscad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.GetSelection();
                 if (acSSPrompt.Status == PromptStatus.OK)
                 {
@@ -701,17 +672,15 @@ namespace NestingApp
                         if (shapes.Length == 0)
                         {
                             doc.Editor.WriteMessage(Properties.Resources.wrong_ent);
-                            err++;
                         }
                         else
                         if (s.Outers.Any(z => z.Points.Count < 3))
                         {
                             doc.Editor.WriteMessage(Properties.Resources.few_points);
-                            err++;
                         }
                         else
                         {
-                            NFP p2 = (NFP)s.ToNfp();
+                            NFP p2 = s.ToNfp();
                             s.BoundingBox();
                             Sheet sh = new Sheet();
                             sh.Points = p2.Points;
@@ -756,14 +725,14 @@ namespace NestingApp
 
                         foreach (SelectedObject acSSObj in acSSet)
                         {
-                            DBObject a1 = acTrans.GetObject(acSSObj.ObjectId, OpenMode.ForRead);
+                            DBObject entity = acTrans.GetObject(acSSObj.ObjectId, OpenMode.ForRead);
                             RawDetail s = new RawDetail();
 
-                            if (!makeDetail(doc, acTrans, a1, ref s))
+                            if (!makeDetail(doc, acTrans, entity, ref s))
                                 continue;
 
                             //добавдение в список
-                            List<ObjectId> ent = new List<ObjectId>() { a1.ObjectId };
+                            List<ObjectId> ent = new List<ObjectId>() { entity.ObjectId };
                             // Each selected entity becomes its own part with quantity 1.
                             context.AddPart(s, ent, 1);
                         }
@@ -787,7 +756,6 @@ namespace NestingApp
                 var doc = Gssoft.Gscad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                 doc.Editor.WriteMessage(Properties.Resources.add_detail);
                 //запрос детали
-                var err = 0;
                 PromptSelectionResult acSSPrompt = Gssoft.Gscad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.GetSelection();
                 if (acSSPrompt.Status == PromptStatus.OK)
                 {
@@ -815,13 +783,11 @@ namespace NestingApp
                     if (shapes.Length == 0)
                     {
                         doc.Editor.WriteMessage(Properties.Resources.wrong_ent);
-                        err++;
                     }
                     else
                     if (s.Outers.Any(z => z.Points.Count < 3))
                     {
                         doc.Editor.WriteMessage(Properties.Resources.few_points);
-                        err++;
                     }
                     else
                     {
@@ -847,7 +813,6 @@ namespace NestingApp
             {
                 var doc = Gssoft.Gscad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                 doc.Editor.WriteMessage(Properties.Resources.add_detail);
-                var err = 0;
                 PromptSelectionResult acSSPrompt = Gssoft.Gscad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.GetSelection();
                 if (acSSPrompt.Status == PromptStatus.OK)
                 {
@@ -873,13 +838,11 @@ namespace NestingApp
                     if (shapes.Length == 0)
                     {
                         doc.Editor.WriteMessage(Properties.Resources.wrong_ent);
-                        err++;
                     }
                     else
                     if (s.Outers.Any(z => z.Points.Count < 3))
                     {
                         doc.Editor.WriteMessage(Properties.Resources.few_points);
-                        err++;
                     }
                     else
                     {
@@ -913,7 +876,6 @@ namespace NestingApp
             try
             {
                 Gssoft.Gscad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage(Properties.Resources.add_detail);
-                var err = 0;
                 System.Windows.Forms.OpenFileDialog od = new System.Windows.Forms.OpenFileDialog();
                 od.Filter = "Dxf files (*.dxf)|*.dxf|Svg files (*.svg)|*.svg";
                 od.FilterIndex = lastOpenFilterIndex;
@@ -938,7 +900,6 @@ namespace NestingApp
                         if (s.Outers.Any(z => z.Points.Count < 3))
                         {
                             Gssoft.Gscad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage(Properties.Resources.few_points);
-                            err++;
                         }
                         else
                         {
@@ -956,7 +917,6 @@ namespace NestingApp
                         // A file that cannot be read is named with the reason, and the rest go on.
                         Gssoft.Gscad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage(
                             "\n" + Path.GetFileName(od.FileNames[i]) + ": " + ex.Message);
-                        err++;
                     }
                 }
             }
@@ -1107,13 +1067,9 @@ namespace NestingApp
         {
             Document doc = Gssoft.Gscad.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database db = doc.Database;
-            Editor ed = doc.Editor;
 
             using (Transaction tran = db.TransactionManager.StartTransaction())
             {
-                BlockTable bt = tran.GetObject(db.BlockTableId,
-                        OpenMode.ForRead) as BlockTable;
-
                 BlockTableRecord currentSpace = tran.GetObject(db.CurrentSpaceId, OpenMode.ForWrite) as BlockTableRecord;
                 foreach (var id in ids)
                 {
