@@ -49,7 +49,6 @@ namespace Utils
         public static bool DeleteAllEntitiesOnLayer(string layerName, string msg, string title)
         {
             Document doc = Application.DocumentManager.MdiActiveDocument;
-            Database db = doc.Database;
             Editor ed = doc.Editor;
 
             return DeleteEntitiesOnLayer(doc, ed, layerName, msg, title);

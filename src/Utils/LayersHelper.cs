@@ -62,10 +62,10 @@ namespace Utils
                 {
                     if (id.IsErased)
                         continue;
-                    LayerTableRecord result = (LayerTableRecord)trans.GetObject(id, OpenMode.ForRead);
-                    if (result.Name == nameLayer)
+                    LayerTableRecord layer = (LayerTableRecord)trans.GetObject(id, OpenMode.ForRead);
+                    if (layer.Name == nameLayer)
                     {
-                        objectId = result.ObjectId;
+                        objectId = layer.ObjectId;
                         break;
                     }
                 }
