@@ -12,7 +12,7 @@ namespace NestingApp.Tests
         private const string Layer = "GSNesting_Details";
 
         // A 1000 x 500 sheet at (5000, 0); a 200 x 100 rectangle 3 times and a circle of radius 60.
-        private static readonly string[] Job =
+        private static readonly string[] SheetAndParts =
         {
             "PLINE C 5000,0 6000,0 6000,500 5000,500", "GSNestingSheet", "6",
             "PLINE C 0,0 200,0 200,100 0,100", "GSNestingAdd1N", "7", "CIRCLE 0,300 60", "GSNestingAdd", "8"
@@ -55,7 +55,7 @@ namespace NestingApp.Tests
         [Fact]
         public void GSNesting_draws_a_copy_of_every_placed_part_inside_its_sheet()
         {
-            var s = new Session(Job.Concat(new[] { "GSNesting" }).ToArray());
+            var s = new Session(SheetAndParts.Concat(new[] { "GSNesting" }).ToArray());
             s.Run(Quantity(3), AfterNest("buttonApply"));
 
             var drawn = Session.Drawn("LWPOLYLINE", Layer).Concat(Session.Drawn("CIRCLE", Layer)).ToList();
@@ -72,7 +72,7 @@ namespace NestingApp.Tests
         [Fact]
         public void The_window_buttons_draw_erase_what_was_drawn_and_clear_the_layer_after_asking()
         {
-            var s = new Session(Job.Concat(new[] { "GSNesting", "GSNesting", "GSNesting" }).ToArray());
+            var s = new Session(SheetAndParts.Concat(new[] { "GSNesting", "GSNesting", "GSNesting" }).ToArray());
             Func<int, Func<Form, bool>, Func<Form, bool>> expect = (count, then) => f =>
             {
                 Assert.Equal(count, Session.Drawn("LWPOLYLINE", Layer).Count + Session.Drawn("CIRCLE", Layer).Count);
@@ -155,7 +155,7 @@ namespace NestingApp.Tests
         [Fact]
         public void GSNestingResult_shows_the_last_placement_and_draws_it_again()
         {
-            var s = new Session(Job.Concat(new[] { "GSNesting", "GSNestingResult" }).ToArray());
+            var s = new Session(SheetAndParts.Concat(new[] { "GSNesting", "GSNestingResult" }).ToArray());
             int iterations = -1;
             s.Run(Quantity(3), AfterNest("buttonApply"), f =>
             {
