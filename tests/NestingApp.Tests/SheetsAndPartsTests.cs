@@ -112,6 +112,10 @@ namespace NestingApp.Tests
             File.WriteAllText(Path.Combine(dir, "disc.svg"),
                 "<svg xmlns=\"http://www.w3.org/2000/svg\"><circle cx=\"50\" cy=\"50\" r=\"40\" /></svg>");
             File.WriteAllText(Path.Combine(dir, "broken.dxf"), "not a drawing");
+            // Mono's file dialog opens in the folder it last opened in, kept under the home folder, which an
+            // earlier run may have deleted; here it opens in the files' folder.
+            typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig").GetMethod("SetValue")
+                .Invoke(null, new object[] { "FileDialog", "LastFolder", dir });
             var s = new Session("GSNestingAddDxf");
             s.Run(f =>
             {
